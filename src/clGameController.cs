@@ -291,7 +291,7 @@ public class clGameController : MonoBehaviour {
 		
 	private clFieldCell CreateBlobFieldCell(int i, int j, int blobIndex) {
 		if (blobIndex < 0) {
-			blobIndex = Random.Range(0, blobsPrefabs.Length - 1);
+			blobIndex = Random.Range(0, blobsPrefabs.Length);
 		}
 		
 		clFieldCell.CellType type = (clFieldCell.CellType) System.Enum.Parse(typeof(clFieldCell.CellType), "BLOB" + blobIndex, true);
@@ -566,7 +566,7 @@ public class clGameController : MonoBehaviour {
 		ga.TrackEvent(clGAConsts.EVENT_CATEGORY_ACTIONS,clGAConsts.EVENT_LABEL_GAME,clGAConsts.EVENT_GAME_ACTION_REPEAT,1);
 		clGameState.getInstance().incReplays();
 		
-		if (clGameState.getInstance().getReplays() +1 >= 100) {	
+		if (clGameState.getInstance().getReplays() >= 100) {	
 			clGameState.getInstance().addAchievement(clConsts.ACHIEVEMENT_DILIGENT);
 			Social.ReportProgress(clConsts.ACHIEVEMENT_DILIGENT, 1.0, (bool b) => {});
 		}
