@@ -250,6 +250,7 @@ namespace UnityEngine
         internal static readonly HashSet<Object> toDestroy = new HashSet<Object>();
         internal static List<(Object target, float time)> delayed = new List<(Object, float)>();
         internal static string sceneToLoad;
+        private static readonly List<Vector3> taps = new List<Vector3>();
         private static List<Routine> routines = new List<Routine>();
         private static readonly List<Routine> newRoutines = new List<Routine>();
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
@@ -280,10 +281,15 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Sends OnMouseDown to the object whose enabled circle collider holds the point, the nearest
-        /// where several do.
+        /// A tap for the next frame, after Start: OnMouseDown goes to the object whose enabled circle
+        /// collider holds the point, the nearest where several do.
         /// </summary>
         public static void Tap(Vector3 point)
+        {
+            taps.Add(point);
+        }
+
+        private static void SendTap(Vector3 point)
         {
             Func<GameObject, float> distance = obj => (float)Math.Sqrt(Math.Pow(obj.transform.position.x - point.x, 2) + Math.Pow(obj.transform.position.y - point.y, 2));
             Objects.Where(obj => obj.GetComponent<CircleCollider2D>() is CircleCollider2D collider && collider.enabled && distance(obj) <= collider.radius)
@@ -291,7 +297,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Runs one frame: Start, Update, coroutines, delayed and pending destroys, then a pending
+        /// Runs one frame: Start, taps, Update, coroutines, delayed and pending destroys, then a pending
         /// scene load. Returns whether a scene was loaded.
         /// </summary>
         public static bool Frame(float seconds)
@@ -305,9 +311,11 @@ namespace UnityEngine
                 behaviour.started = true;
                 Send(behaviour, "Start");
             }
+            taps.ForEach(SendTap);
+            taps.Clear();
             foreach (MonoBehaviour behaviour in Behaviours().Where(b => b.started))
             {
-                if (behaviour.gameObject.Live && behaviour.enabled)
+                if (behaviour.gameObject.Live)
                 {
                     Send(behaviour, "Update");
                 }

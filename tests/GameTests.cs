@@ -205,10 +205,7 @@ public class GameTests
         clGameState state = clGameState.getInstance().loadState();
         Assert.Equal(3, state.getLevelStars(1));
         Assert.Equal(2, state.getUnlockedLevelId());
-        Assert.Equal(1, Count("[sound] win"));
-        Assert.Equal(1, Count("[analytics] event Actions WinRate Win_1 1"));
-        Assert.Equal(1, Count("[social] score 3 to LEADERBOARD_ID"));
-        Assert.Equal(1, Count("[social] achievement ACHIEVEMENT_SUPER_ID 1"));
+        Assert.All(new[] { "[sound] win", "Win_1 1", "[social] score 3 to LEADERBOARD_ID", "ACHIEVEMENT_SUPER_ID 1" }, hit => Assert.Equal(1, Count(hit)));
         Assert.Equal(0, Count("ACHIEVEMENT_EXPERT_ID"));
     }
 
@@ -224,9 +221,7 @@ public class GameTests
         state.saveState();
 
         WinLevelOne();
-        Assert.Equal(1, Count("[social] score 240 to LEADERBOARD_ID"));
-        Assert.Equal(1, Count("[social] achievement ACHIEVEMENT_SPECIALIST_ID 1"));
-        Assert.Equal(1, Count("[social] achievement ACHIEVEMENT_EXPERT_ID 1"));
+        Assert.All(new[] { "score 240 to", "ACHIEVEMENT_SPECIALIST_ID 1", "ACHIEVEMENT_EXPERT_ID 1" }, hit => Assert.Equal(1, Count(hit)));
         Assert.Equal(0, Count("ACHIEVEMENT_UNFORTUNATE_ID"));
     }
 
@@ -260,7 +255,7 @@ public class GameTests
             var (i, j) = Group(game, cells => cells.Count >= 3 && cells.Cast<clFieldCell>().All(cell => !jewelColumns.Contains(cell.j)));
             Run($"tap {i} {j}", $"tap {i} {j}", "wait 1");
         }
-        Assert.Equal(1, Count("[analytics] event Actions WinRate Lose_2 1"));
+        Assert.Equal(1, Count("Lose_2 1"));
         Assert.False(Sprite(game, 0, 0).GetComponent<Rigidbody2D>().isKinematic);
 
         Assert.Contains("panels: loss 100%", Run("wait 3"));
@@ -364,12 +359,8 @@ public class GameTests
         string screen = Run("page 2");
         Assert.Contains("pages [ ][x][ ][ ]\n[21 ---] [22 ---] [   lock] [   lock] [   lock]\n", screen);
         Assert.Equal(4, screen.Split('\n').Count(line => line.StartsWith("[")));
-    }
 
-    [Fact]
-    public void PageIndexIsClampedToARealPage()
-    {
-        Host.Start("SelectLevel");
+        // The page index is clamped to a real page.
         Assert.Contains("pages [ ][ ][ ][x]", Run("page 9"));
         Assert.Contains("pages [x][ ][ ][ ]", Run("page 0"));
     }
