@@ -2,16 +2,15 @@ using UnityEngine;
 using GoogleMobileAds.Api;
 
 /// <summary>
-/// Requests one smart banner at adPosition when the object starts.
+/// Requests one smart banner at adPosition when the object starts, and destroys it with the object.
 /// </summary>
 public class clAdmobController : MonoBehaviour
 {
     public AdPosition adPosition;
+    private BannerView bannerView;
 
 	void Start ()
     {
-        BannerView bannerView;
-
         // iOS has its own unit id; every other platform, the editor included, uses the Android id.
         if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
@@ -28,5 +27,10 @@ public class clAdmobController : MonoBehaviour
 
 	void Update ()
     {
+	}
+
+	void OnDestroy ()
+    {
+        bannerView.Destroy();
 	}
 }

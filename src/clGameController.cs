@@ -549,21 +549,21 @@ public class clGameController : MonoBehaviour {
 	}
 	
 	public void OnHome(dfControl control, dfMouseEventArgs args) {
-		ga.TrackEvent(clGAConsts.EVENT_CATEGORY_ACTIONS,clGAConsts.EVENT_LABEL_GAME,clGAConsts.EVENT_GAME_ACTION_MAIN_MENU,1);
+		ga?.TrackEvent(clGAConsts.EVENT_CATEGORY_ACTIONS,clGAConsts.EVENT_LABEL_GAME,clGAConsts.EVENT_GAME_ACTION_MAIN_MENU,1);
 		Time.timeScale = 1.0f;
 		clSoundsController.Instance.PlayClick();
 		clUtils.Instance.OpenScene(clScenes.MAIN_MENU_SCENE);
 	}
 	
 	public void OnLevels(dfControl control, dfMouseEventArgs args) {
-		ga.TrackEvent(clGAConsts.EVENT_CATEGORY_ACTIONS,clGAConsts.EVENT_LABEL_GAME,clGAConsts.EVENT_GAME_ACTION_LEVELS,1);
+		ga?.TrackEvent(clGAConsts.EVENT_CATEGORY_ACTIONS,clGAConsts.EVENT_LABEL_GAME,clGAConsts.EVENT_GAME_ACTION_LEVELS,1);
 		Time.timeScale = 1.0f;
 		clSoundsController.Instance.PlayClick();
 		clUtils.Instance.OpenScene(clScenes.SELECT_LEVEL_SCENE);
 	}
 	
 	public void OnReplay(dfControl control, dfMouseEventArgs args) {
-		ga.TrackEvent(clGAConsts.EVENT_CATEGORY_ACTIONS,clGAConsts.EVENT_LABEL_GAME,clGAConsts.EVENT_GAME_ACTION_REPEAT,1);
+		ga?.TrackEvent(clGAConsts.EVENT_CATEGORY_ACTIONS,clGAConsts.EVENT_LABEL_GAME,clGAConsts.EVENT_GAME_ACTION_REPEAT,1);
 		clGameState.getInstance().incReplays();
 		
 		if (clGameState.getInstance().getReplays() >= 100) {	
@@ -578,14 +578,14 @@ public class clGameController : MonoBehaviour {
 	}
 	
 	public void OnNextLevel(dfControl control, dfMouseEventArgs args) {
-		ga.TrackEvent(clGAConsts.EVENT_CATEGORY_ACTIONS,clGAConsts.EVENT_LABEL_GAME,clGAConsts.EVENT_GAME_ACTION_NEXT,1);
+		ga?.TrackEvent(clGAConsts.EVENT_CATEGORY_ACTIONS,clGAConsts.EVENT_LABEL_GAME,clGAConsts.EVENT_GAME_ACTION_NEXT,1);
 		clSoundsController.Instance.PlayClick();
 		++nextLevelClicked;
 		InitializeLevel(levelId + 1);
 	}
 	
 	private void OnLevelComplete() {
-		ga.TrackEvent(clGAConsts.EVENT_CATEGORY_ACTIONS,clGAConsts.EVENT_LABEL_WIN_RATE,clGAConsts.EVENT_WIN_RATE_ACTION_WIN+levelId,1);
+		ga?.TrackEvent(clGAConsts.EVENT_CATEGORY_ACTIONS,clGAConsts.EVENT_LABEL_WIN_RATE,clGAConsts.EVENT_WIN_RATE_ACTION_WIN+levelId,1);
 		if (!interstitialAd && nextLevelClicked >= 4) {
 			nextLevelClicked = 0;
 			interstitialAd = true;
@@ -646,7 +646,7 @@ public class clGameController : MonoBehaviour {
 	}
 	
 	private IEnumerator OnLevelFailed() {
-		ga.TrackEvent(clGAConsts.EVENT_CATEGORY_ACTIONS,clGAConsts.EVENT_LABEL_WIN_RATE,clGAConsts.EVENT_WIN_RATE_ACTION_LOSE+levelId,1);
+		ga?.TrackEvent(clGAConsts.EVENT_CATEGORY_ACTIONS,clGAConsts.EVENT_LABEL_WIN_RATE,clGAConsts.EVENT_WIN_RATE_ACTION_LOSE+levelId,1);
 		clSoundsController.Instance.PlayLoseSound();
 		yield return new WaitForSeconds(1.5f);
 		Time.timeScale = 0.0f;
@@ -659,7 +659,7 @@ public class clGameController : MonoBehaviour {
 	
 	public void OnPauseGame(dfControl control, dfMouseEventArgs args) {
 		if (Time.timeScale > 0.00001f) {
-			ga.TrackEvent(clGAConsts.EVENT_CATEGORY_ACTIONS,clGAConsts.EVENT_LABEL_GAME,clGAConsts.EVENT_GAME_ACTION_PAUSE,1);
+			ga?.TrackEvent(clGAConsts.EVENT_CATEGORY_ACTIONS,clGAConsts.EVENT_LABEL_GAME,clGAConsts.EVENT_GAME_ACTION_PAUSE,1);
 			Time.timeScale = 0.0f;
 			uiPausePanel.SetActive(true);
 			dfTweenFloat pauseTween = uiPausePanel.GetComponent<dfTweenFloat>();

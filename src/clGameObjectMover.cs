@@ -55,7 +55,7 @@ public class clGameObjectMover : MonoBehaviour
     {
         this.targetY = y;
         this.delay = delay;
-        this.speed = Mathf.Abs(gameObject.transform.position.y - y) / time;
+        this.speed = time > 0 ? Mathf.Abs(gameObject.transform.position.y - y) / time : float.MaxValue;
         this.moveSign = Mathf.Sign(y - gameObject.transform.position.y);
         this.moving = true;
     }

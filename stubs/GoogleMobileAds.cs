@@ -1,5 +1,5 @@
 // Stand-in for the Google Mobile Ads plug-in: a banner "loads" by printing its unit, size and
-// position. No ad service is called.
+// position, and prints again when destroyed. No ad service is called.
 namespace GoogleMobileAds.Api
 {
     public enum AdPosition { Top, Bottom }
@@ -41,6 +41,11 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request)
         {
             UnityEngine.Debug.Log("[ad] banner " + adUnitId + " " + adSize + " loaded at " + position);
+        }
+
+        public void Destroy()
+        {
+            UnityEngine.Debug.Log("[ad] banner " + adUnitId + " destroyed");
         }
     }
 }

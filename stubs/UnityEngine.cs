@@ -404,12 +404,13 @@ namespace UnityEngine
             target.destroyed = true;
             if (target is Component component)
             {
+                Send(component, "OnDestroy");
                 component.gameObject.components.Remove(component);
             }
             if (target is GameObject obj)
             {
                 objects.Remove(obj);
-                obj.components.ForEach(c => c.destroyed = true);
+                obj.components.ForEach(c => { Send(c, "OnDestroy"); c.destroyed = true; });
                 obj.transform.children.ToList().ForEach(child => Kill(child.gameObject));
             }
         }

@@ -165,6 +165,12 @@ public class GameTests
         Assert.True(red);
         Run("wait 1");
         Assert.False(red);
+
+        GameObject green = Sprite(game, 0, 0);
+        float y = green.transform.position.y;
+        green.GetComponent<clGameObjectMover>().MoveToY(y, 0, 0);
+        Run("wait 1");
+        Assert.Equal(y, green.transform.position.y);
     }
 
     [Fact]
@@ -411,6 +417,10 @@ public class GameTests
             "event Actions Game Levels 1", "screen Levels", "event Actions Levels MainMenu 1", "screen Game_1",
             "event Actions Game MainMenu 1",
         }, hits);
+
+        Action game = EngineHost.scenes["Game"];
+        EngineHost.scenes["Game"] = () => { game(); Host.Find<CGoogleAnalytics>().gameObject.tag = "Untagged"; };
+        Assert.Contains("panels: pause", Run("scene Game", "button pause"));
     }
 
     [Fact]
@@ -422,5 +432,7 @@ public class GameTests
         Run("scene MainMenu");
         Application.platform = RuntimePlatform.LinuxPlayer;
         Assert.Equal(1, Count("[ad] banner ca-app-pub-0000000000000000/IOS_BANNER_AD_UNIT_ID SmartBanner loaded at Bottom"));
+        Run("scene MainMenu");
+        Assert.Equal(1, Count("[ad] banner ca-app-pub-0000000000000000/IOS_BANNER_AD_UNIT_ID destroyed"));
     }
 }
