@@ -22,7 +22,7 @@ public class clBlobController : MonoBehaviour
         {
             // The glow phase wraps every 1.5 seconds: 2.25 seconds after the start, Frac(1.5)
             // gives 0.5.
-            gameObject.renderer.material.SetFloat("_CurrentGlowTime", clBlobController.Frac((Time.timeSinceLevelLoad - glowTime) / (1.5f)));
+            gameObject.renderer.material.SetFloat("_CurrentGlowTime", Frac((Time.timeSinceLevelLoad - glowTime) / 1.5f));
         }
 
         float dissolveTime = gameObject.renderer.material.GetFloat("_StartTimeDissolve");

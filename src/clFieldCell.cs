@@ -27,7 +27,7 @@ public class clFieldCell
     /// </summary>
     public bool IsRelated(clFieldCell otherFieldCell)
     {
-        if (type == CellType.JEWEL || otherFieldCell.type == clFieldCell.CellType.JEWEL || type == CellType.STAR || otherFieldCell.type == clFieldCell.CellType.STAR)
+        if (type == CellType.JEWEL || otherFieldCell.type == CellType.JEWEL || type == CellType.STAR || otherFieldCell.type == CellType.STAR)
         {
             return false;
         }

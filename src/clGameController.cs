@@ -321,11 +321,11 @@ public class clGameController : MonoBehaviour {
 	}
 	
 	public Vector2 GetCellPosition(int i, int j) {
-		float beginX = -(float)(fieldWidth * cellWidth / 2.0f);
-		float x = (float)(beginX + j * cellWidth + cellWidth / 2.0f);
+		float beginX = -(fieldWidth * cellWidth / 2.0f);
+		float x = beginX + j * cellWidth + cellWidth / 2.0f;
 		
-		float beginY = -(float)(fieldHeight * cellHeight / 2.0f);
-		float y = (float)(beginY + i * cellHeight + cellHeight / 2.0f);
+		float beginY = -(fieldHeight * cellHeight / 2.0f);
+		float y = beginY + i * cellHeight + cellHeight / 2.0f;
 		
 		return new Vector2(x, y);
 	}
@@ -427,7 +427,7 @@ public class clGameController : MonoBehaviour {
 		clFieldCell cell = spriteCellMap[cellGameObject];
 		ArrayList arrayList = GetCellsForRemove(cell.i, cell.j);
 		
-		if (arrayList.Count >= clGameController.MIN_REMOVE_CELLS) {
+		if (arrayList.Count >= MIN_REMOVE_CELLS) {
 			if (cell.selected) {
 				// Remove these cells 
 				foreach (clFieldCell forRemoveCell in arrayList) {

@@ -25,7 +25,7 @@ public class clGameObjectMover : MonoBehaviour
         float deltaTime = Time.deltaTime;
         if (delay > 0.00001f)
         {
-            if (delay < deltaTime || Mathf.Abs((float)(delay - deltaTime)) < 0.00001f)
+            if (delay < deltaTime || Mathf.Abs(delay - deltaTime) < 0.00001f)
             {
                 deltaTime -= delay;
                 delay = 0;
