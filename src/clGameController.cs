@@ -425,12 +425,12 @@ public class clGameController : MonoBehaviour {
 		}
 		
 		clFieldCell cell = spriteCellMap[cellGameObject];
-		ArrayList arrayList = GetCellsForRemove(cell.i, cell.j);
+		ArrayList cellsForRemove = GetCellsForRemove(cell.i, cell.j);
 		
-		if (arrayList.Count >= MIN_REMOVE_CELLS) {
+		if (cellsForRemove.Count >= MIN_REMOVE_CELLS) {
 			if (cell.selected) {
 				// Remove these cells 
-				foreach (clFieldCell forRemoveCell in arrayList) {
+				foreach (clFieldCell forRemoveCell in cellsForRemove) {
 					GameObject forRemove = field[forRemoveCell.i][forRemoveCell.j].sprite;
 					forRemove.GetComponent<clBlobController>().Dissolve();
 					Destroy(forRemove, 3.0f);
@@ -477,7 +477,7 @@ public class clGameController : MonoBehaviour {
 				}
 				
 				// Select cells for removing
-				foreach (clFieldCell forRemoveCell in arrayList) {
+				foreach (clFieldCell forRemoveCell in cellsForRemove) {
 					forRemoveCell.selected = true;
 					GameObject selectedEffect = forRemoveCell.sprite.GetComponent<clBlobController>().selectedEffect;
 					if (selectedEffect != null) {
