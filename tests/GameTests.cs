@@ -9,7 +9,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// One test a job of shared/jobs.md, then the rules they rest on. Each drives the scenes that the
+/// One test for each feature, then the rules they rest on. Each drives the scenes that the
 /// example builds, from cleared PlayerPrefs and time scale 1, and reads the screen and the log.
 /// </summary>
 public class GameTests
@@ -85,7 +85,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job01_LevelOneStartsWithItsFixedField()
+    public void LevelOneStartsWithItsFixedField()
     {
         Play(1);
         string screen = Host.Screen();
@@ -95,7 +95,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job01_RandomLevelIsFullAndTheSameForTheSameId()
+    public void RandomLevelIsFullAndTheSameForTheSameId()
     {
         Play(7);
         string[] first = Field(Host.Screen());
@@ -110,7 +110,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job02_TutorialShowsOnTheFirstGameOnly()
+    public void TutorialShowsOnTheFirstGameOnly()
     {
         Host.Start("Game");
         Assert.Contains("panels: tutorial\n", Host.Screen());
@@ -121,7 +121,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job03_TapHighlightsAGroupAndClearsTheEarlierOne()
+    public void TapHighlightsAGroupAndClearsTheEarlierOne()
     {
         clGameController game = Play(1);
         GameObject red = Sprite(game, 0, 0);
@@ -151,7 +151,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job04_SecondTapDissolvesTheGroupAndTheColumnsFall()
+    public void SecondTapDissolvesTheGroupAndTheColumnsFall()
     {
         clGameController game = Play(1);
         GameObject red = Sprite(game, 0, 0);
@@ -174,7 +174,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job04_OnLevelTwoANewRowSlidesInAfterTheFall()
+    public void OnLevelTwoANewRowSlidesInAfterTheFall()
     {
         clGameController game = Play(2);
         var (i, j) = Group(game, cells => cells.Count >= 3);
@@ -188,7 +188,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job05_StarsInRowZeroFlyToTheHeaderAndCountASecondLater()
+    public void StarsInRowZeroFlyToTheHeaderAndCountASecondLater()
     {
         clGameController game = Play(1);
         GameObject star = Sprite(game, 2, 1);
@@ -202,7 +202,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job06_CollectingTheLastJewelWinsAndSavesTheLevel()
+    public void CollectingTheLastJewelWinsAndSavesTheLevel()
     {
         string screen = WinLevelOne();
         Assert.Contains("level 1  jewels 1/1  stars ***", screen);
@@ -251,7 +251,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job07_AJewelPushedPastTheTopLosesTheLevel()
+    public void AJewelPushedPastTheTopLosesTheLevel()
     {
         clGameController game = Play(2);
         for (int turn = 0; turn < 40 && Count("[sound] lose") == 0; turn++)
@@ -269,7 +269,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job08_PauseButtonPausesAndResumes()
+    public void PauseButtonPausesAndResumes()
     {
         Play(1);
         Assert.Contains("panels: pause", Run("button pause"));
@@ -280,7 +280,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job09_ReplayRestartsTheLevelAndTheHundredthGivesDiligent()
+    public void ReplayRestartsTheLevelAndTheHundredthGivesDiligent()
     {
         Play(1);
         string[] start = Field(Host.Screen());
@@ -298,7 +298,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job10_NextLevelAfterLevelOneShowsAnAdFirst()
+    public void NextLevelAfterLevelOneShowsAnAdFirst()
     {
         Play(1);
         Assert.Contains("level 2  jewels 0/1", Run("button next"));
@@ -309,7 +309,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job11_HomeLevelsAndEscapeLeaveTheGame()
+    public void HomeLevelsAndEscapeLeaveTheGame()
     {
         Play(1);
         Assert.StartsWith("== MainMenu", Run("button home"));
@@ -322,7 +322,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job12_MusicAndSoundCheckboxesMuteAndAreSaved()
+    public void MusicAndSoundCheckboxesMuteAndAreSaved()
     {
         Play(1);
         Assert.Contains("music off  sound on", Run("button music"));
@@ -338,7 +338,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job13_GlowAndDissolveAdvanceInTheBlobsOwnMaterial()
+    public void GlowAndDissolveAdvanceInTheBlobsOwnMaterial()
     {
         clGameController game = Play(1);
         GameObject red = Sprite(game, 0, 0);
@@ -353,7 +353,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job14_LevelPagesShowLocksStarsAndThePageIndicator()
+    public void LevelPagesShowLocksStarsAndThePageIndicator()
     {
         clGameState state = clGameState.getInstance().loadState();
         state.unlockLevelId(22);
@@ -372,7 +372,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job15_TappingAnUnlockedLevelOpensItAndALockedOneDoesNothing()
+    public void TappingAnUnlockedLevelOpensItAndALockedOneDoesNothing()
     {
         clGameState.getInstance().loadState().unlockLevelId(3);
         clGameState.getInstance().saveState();
@@ -383,7 +383,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job16_MenuButtonAndEscapeOpenTheMainMenuOnce()
+    public void MenuButtonAndEscapeOpenTheMainMenuOnce()
     {
         Host.Start("SelectLevel");
         Assert.StartsWith("== MainMenu", Run("button menu"));
@@ -393,7 +393,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job17_CloudsDriftToTheRightEdgeAndAreDestroyedThere()
+    public void CloudsDriftToTheRightEdgeAndAreDestroyedThere()
     {
         Host.Start("MainMenu");
         List<GameObject> first = EngineHost.Objects.Where(obj => obj.name.StartsWith("cloud")).ToList();
@@ -405,7 +405,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job18_ScreensAndActionsAreSentToAnalytics()
+    public void ScreensAndActionsAreSentToAnalytics()
     {
         Host.Start("SelectLevel");
         Run("level 1", "button tutorial", "button pause", "button pause", "button replay", "button next", "button levels", "button menu", "scene Game", "button home");
@@ -424,7 +424,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Job19_BannerLoadsWithThePlatformsUnitId()
+    public void BannerLoadsWithThePlatformsUnitId()
     {
         Host.Start("MainMenu");
         Assert.Equal(1, Count("[ad] banner ca-app-pub-0000000000000000/ANDROID_BANNER_AD_UNIT_ID SmartBanner loaded at Bottom"));
